@@ -444,11 +444,7 @@ namespace WPFExcelReport
             exAgent.Company = "";
             exAgent.strExcelFile = strExcelFile;
 
-            // Month and day are not zero-padded, so 2024-01-05 gives "202415", and different dates
-            // can share one workbook name.
-            string month = DateTime.Now.Year.ToString()
-                           + DateTime.Now.Month.ToString()
-                           + DateTime.Now.Day.ToString();
+            string month = DateTime.Now.ToString("yyyyMMdd");
             strWorkBookName = @"Purchase\采购原料报表" + month + ".xls";
             // Sheet name is the current short time without colons, so each export in a workbook
             // gets its own sheet unless two land in the same minute.
