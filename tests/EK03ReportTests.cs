@@ -13,12 +13,13 @@ namespace WPFExcelReport.Tests
     {
         string home = Directory.GetCurrentDirectory();
         string work = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        static string Template = Path.Combine("C:", "intex.w", "Report", "ZENVAREL", "ZENVARELSummaryReport.xls");
+        static string Workbook = Path.Combine("Purchase", "采购原料报表" + DateTime.Now.ToString("yyyyMMdd") + ".xls");
 
         public EK03ReportTests()
         {
-            string templates = Path.Combine(work, "C:", "intex.w", "Report", "ZENVAREL");
-            Directory.CreateDirectory(templates);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZENVARELSummaryReport.xls"), Path.Combine(templates, "ZENVARELSummaryReport.xls"));
+            Directory.CreateDirectory(Path.Combine(work, Path.GetDirectoryName(Template)));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZENVARELSummaryReport.xls"), Path.Combine(work, Template));
             Directory.SetCurrentDirectory(work);
         }
 
@@ -41,7 +42,7 @@ namespace WPFExcelReport.Tests
             rpt.REPORT2EXCEL("EXCEL");
 
             string file = Assert.Single(Directory.GetFiles("Purchase"));
-            Assert.Equal("采购原料报表" + DateTime.Now.ToString("yyyyMMdd") + ".xls", Path.GetFileName(file));
+            Assert.Equal(Path.GetFileName(Workbook), Path.GetFileName(file));
             using (FileStream stream = File.OpenRead(file))
             {
                 return new HSSFWorkbook(stream);
@@ -70,13 +71,13 @@ namespace WPFExcelReport.Tests
         public void SecondExportOfTheDayAddsItsSheetToTheWorkbook()
         {
             HSSFWorkbook earlier;
-            using (FileStream stream = File.OpenRead(Path.Combine("C:", "intex.w", "Report", "ZENVAREL", "ZENVARELSummaryReport.xls")))
+            using (FileStream stream = File.OpenRead(Template))
             {
                 earlier = new HSSFWorkbook(stream);
             }
             earlier.CreateSheet("earlier");
             Directory.CreateDirectory("Purchase");
-            using (FileStream stream = File.Create(Path.Combine("Purchase", "采购原料报表" + DateTime.Now.ToString("yyyyMMdd") + ".xls")))
+            using (FileStream stream = File.Create(Workbook))
             {
                 earlier.Write(stream);
             }
