@@ -223,6 +223,7 @@ namespace WPFExcelReport
             catch (Exception ex)
             {
                 Tracer.Error(ex.StackTrace, ex);
+                MessageBox.Show(ex.Message);
             }
         }
         
@@ -230,13 +231,21 @@ namespace WPFExcelReport
         {
             // A new data object built from the shared parameters supplies the Excel agent; the
             // report then writes whatever the last query left in setUI.
-            m_DataX = new  EK03Data(dicParamater);
-            m_DataX.OracleDB = OracleDB;
-            m_DataX.proxy = proxy;
+            try
+            {
+                m_DataX = new  EK03Data(dicParamater);
+                m_DataX.OracleDB = OracleDB;
+                m_DataX.proxy = proxy;
 
-            m_rpt.exAgent = m_DataX.exAgent;
-            m_rpt.dsSource = setUI;
-            m_rpt.REPORT2EXCEL("EXCEL");
+                m_rpt.exAgent = m_DataX.exAgent;
+                m_rpt.dsSource = setUI;
+                m_rpt.REPORT2EXCEL("EXCEL");
+            }
+            catch (Exception ex)
+            {
+                Tracer.Error(ex.StackTrace, ex);
+                MessageBox.Show(ex.Message);
+            }
         }
         // </Method 事件驅動>
     }
@@ -296,6 +305,7 @@ namespace WPFExcelReport
             catch (Exception ex)
             {
                 Tracer.Error(ex.StackTrace, ex);
+                throw;
             }
 
             return dsReturn;
@@ -366,13 +376,14 @@ namespace WPFExcelReport
                         row[strField] = str;
                     }
                 }
-                // Merging an empty result still returns a DataSet, so a failed or empty query
-                // leaves the caller with no EKPOS table rather than null.
+                // Merging an empty result still returns a DataSet, so an empty query leaves the
+                // caller with no EKPOS table rather than null; a failed one throws to the caller.
                 dsReturn.Merge(dsResult);
             }
             catch (Exception ex)
             {
                 Tracer.Error(ex.StackTrace, ex);
+                throw;
             }
 
             return dsReturn;
@@ -441,24 +452,33 @@ namespace WPFExcelReport
             strExcelFile = "ZENVAREL\\ZENVARELSummaryReport.xls";
             string strTemplate = @"C:\intex.w\Report\" + strExcelFile;
             exAgent.Open(strTemplate);
-            exAgent.Company = "";
-            exAgent.strExcelFile = strExcelFile;
-
-            string month = DateTime.Now.ToString("yyyyMMdd");
-            strWorkBookName = @"Purchase\采购原料报表" + month + ".xls";
-            // Sheet name is the current short time without colons, so each export in a workbook
-            // gets its own sheet unless two land in the same minute.
-            strSheetName1 = DateTime.Now.ToShortTimeString().Replace(":", "");
-            exAgent.CreateNewSheet(strWorkBookName, strSheetName2, strSheetName1, "", "");
-
-            // Data is written from row 2, column 1, under the template's header row, in the column
-            // order set by AssignColumns.
-            this.FillInData(columns, dsSource.Tables["EKPOS"], 2, 1);
-
-            if (exAgent != null)
+            try
             {
-                exAgent.Save("");
-                exAgent.Close();
+                exAgent.Company = "";
+                exAgent.strExcelFile = strExcelFile;
+
+                string month = DateTime.Now.ToString("yyyyMMdd");
+                strWorkBookName = @"Purchase\采购原料报表" + month + ".xls";
+                // Sheet name is the current short time without colons, so each export in a workbook
+                // gets its own sheet unless two land in the same minute.
+                strSheetName1 = DateTime.Now.ToShortTimeString().Replace(":", "");
+                exAgent.CreateNewSheet(strWorkBookName, strSheetName2, strSheetName1, "", "");
+
+                // Data is written from row 2, column 1, under the template's header row, in the column
+                // order set by AssignColumns.
+                this.FillInData(columns, dsSource.Tables["EKPOS"], 2, 1);
+
+                if (exAgent != null)
+                {
+                    exAgent.Save("");
+                }
+            }
+            finally
+            {
+                if (exAgent != null)
+                {
+                    exAgent.Close();
+                }
             }
         }
     }

@@ -79,9 +79,13 @@ namespace WPFExcelReport
             }
         }
 
+        // Also runs after a failed report, when the workbook may not have been opened.
         public void Close()
         {
-            workbook.Close();
+            if (workbook != null)
+            {
+                workbook.Close();
+            }
             workbook = null;
             template = null;
             sheet = null;
