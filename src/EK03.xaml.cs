@@ -475,10 +475,7 @@ namespace WPFExcelReport
             }
             finally
             {
-                if (exAgent != null)
-                {
-                    exAgent.Close();
-                }
+                exAgent.Close();
             }
         }
     }
