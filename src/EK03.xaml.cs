@@ -457,8 +457,8 @@ namespace WPFExcelReport
                 exAgent.Company = "";
                 exAgent.strExcelFile = strExcelFile;
 
-                string month = DateTime.Now.ToString("yyyyMMdd");
-                strWorkBookName = @"Purchase\采购原料报表" + month + ".xls";
+                string today = DateTime.Now.ToString("yyyyMMdd");
+                strWorkBookName = @"Purchase\采购原料报表" + today + ".xls";
                 // Sheet name is the current short time without colons, so each export in a workbook
                 // gets its own sheet unless two land in the same minute.
                 strSheetName1 = DateTime.Now.ToShortTimeString().Replace(":", "");
