@@ -320,7 +320,6 @@ namespace WPFExcelReport
         {
             DataSet dsReturn = new DataSet();
             DataSet dsResult = new DataSet();
-            string art = dwThis["ART"].ToString();
             try
             {
                 // A fresh command is made per call so the eight parameters added below never
@@ -345,7 +344,7 @@ namespace WPFExcelReport
                 orlReadCommand.Parameters.Add("ENDORDERDATE", OracleType.NVarChar).Value = dwThis["ENDORDERDATE"];
                 orlReadCommand.Parameters.Add("FROMINCOMEDATE", OracleType.NVarChar).Value = dwThis["FROMINCOMEDATE"];
                 orlReadCommand.Parameters.Add("ENDINCOMEDATE", OracleType.NVarChar).Value = dwThis["ENDINCOMEDATE"];
-                orlReadCommand.Parameters.Add("FART", OracleType.NVarChar).Value = art;
+                orlReadCommand.Parameters.Add("FART", OracleType.NVarChar).Value = dwThis["ART"].ToString();
                 dsResult = Connect2Proxy(orlReadCommand);
                 if (dsResult.Tables.Count > 0)
                 {
